@@ -1,0 +1,86 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Management;
+using System.ServiceProcess;
+using System.Web.Caching;
+using pd.net.classes;
+
+namespace pd.net.theme {
+    /// <summary>
+    /// Two-step restart page: the first request shows a wait message, then a request carrying "now"
+    /// performs the restart.
+    /// </summary>
+    public class RestartService : pd.net.classes.PDUserControl {
+        protected System.Web.UI.WebControls.Image		imgTopLeft;
+        protected System.Web.UI.WebControls.Image		imgTopRight;
+        protected System.Web.UI.WebControls.Image		imgBodyGradient;
+        protected HtmlGenericControl					divWait;
+        protected HtmlGenericControl					divSuccess;
+        protected HtmlGenericControl					divFailure;
+        protected System.Web.UI.WebControls.Image		imgBottomLeft;
+        protected System.Web.UI.WebControls.Image		imgSpacer;
+        protected System.Web.UI.WebControls.Image		imgBottomRight;
+
+        // Accessors get a strongly typed reference to certain frequently accessed references.
+        protected new System.Web.Profile.DefaultProfile Profile { get { return (System.Web.Profile.DefaultProfile)Context.Profile; } }
+        protected new ASP.global_asax ApplicationInstance { get { return (ASP.global_asax)Context.ApplicationInstance; } }
+        
+
+        private void Page_Load(object sender, System.EventArgs e) {
+            // A "done" parameter marks a reload after the action, and the user is sent back to the
+            // service view instead of running it twice.
+            if(Request.QueryString["done"] != null) {	// this is a refresh
+                Response.Redirect("ViewService.aspx", true);
+            }
+
+            if(Request.QueryString["now"] == null) {
+                divWait.Visible			= true;
+                divSuccess.Visible		= false;
+                divFailure.Visible		= false;
+            } else {
+                Services			clsSvc		= new Services();
+
+                divWait.Visible			= false;
+
+                // The target comes from the session name set when a row was picked; a missing name
+                // throws here.
+                if(clsSvc.RestartService(Session["__ServiceName"].ToString()) == true) {
+                    divSuccess.Visible		= true;
+                    divFailure.Visible		= false;
+
+                    clsServiceStats		clsSvcstat	= clsSvc.RetrieveServiceStats();
+                    // The cache is refilled at once so the list shows the new state without
+                    // waiting for the two-minute expiry.
+                    HttpContext.Current.Cache.Remove("ServiceStats");
+                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(System.Convert.ToDouble(2)), System.TimeSpan.Zero);
+                    ListSelection		lsTmp			= (ListSelection)Session["__SelectedService"];
+                    Session.Remove("__SelectedService");
+
+                    // After a restart the stored selection is marked as running.
+                    lsTmp.ServiceStatus					= true;
+                    Session["__SelectedService"]		= lsTmp;
+                } else {
+                    divSuccess.Visible		= false;
+                    divFailure.Visible		= true;
+                }
+            }
+        } // end of function Page_Load
+
+        override protected void OnInit(EventArgs e) {
+            //
+            // CODEGEN: This call is required by the ASP.NET Web Form Designer.
+            //
+            InitializeComponent();
+        	base.OnInit(e);
+        }
+        
+        private void InitializeComponent() {    
+            this.Load += new System.EventHandler(this.Page_Load);
+        }
+    }
+}
