@@ -95,7 +95,7 @@ namespace InstallerLibrary
 				throw new InstallException( "Could not find your web.config file in " + WEB_DIR + ", please verify your installer" );
 			}
 
-			if ( ! File.Exists( WEB_DIR + "\\users.config" ) ) { 
+			if ( ! File.Exists( WEB_DIR + "\\Users.config" ) ) { 
 				throw new InstallException( "Could not find your users.config file in " + WEB_DIR + ", please verify your installer" );
 			}
 
@@ -105,7 +105,7 @@ namespace InstallerLibrary
 			string configtxt = strReader.ReadToEnd();
 			strReader.Close();
 
-			strReader = new StreamReader(WEB_DIR + "\\users.config");
+			strReader = new StreamReader(WEB_DIR + "\\Users.config");
 			string usertxt = strReader.ReadToEnd();
 			strReader.Close();
 
@@ -119,7 +119,7 @@ namespace InstallerLibrary
 			strWriter.Close();
             // /\ do NOT format anything on the above lines!!!
 
-			strWriter = new StreamWriter(WEB_DIR + "\\users.config");
+			strWriter = new StreamWriter(WEB_DIR + "\\Users.config");
 			// In users.config, {0} becomes the trimmed login user and {1} the SHA1 hash of the
 			// login password, which is hashed as given and not trimmed.
 			strWriter.Write(String.Format(usertxt, Context.Parameters["AUTHUSER"].ToString().Trim() , FormsAuthentication.HashPasswordForStoringInConfigFile(Context.Parameters["AUTHPASS"], "SHA1") ));

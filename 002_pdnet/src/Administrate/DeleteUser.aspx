@@ -1,0 +1,11 @@
+<%@ Page Language="C#" %>
+<%@ Register TagPrefix="pd" TagName="Header" Src="~/theme/Header.ascx" %>
+<%@ Register TagPrefix="pd" TagName="Body" Src="~/theme/Body.ascx" %>
+<%@ Register TagPrefix="pd" TagName="DeleteUser" Src="~/Administrate/theme/DeleteUser.ascx" %>
+<%@ Register TagPrefix="pd" TagName="Trailer" Src="~/theme/Trailer.ascx" %>
+<pd:Header ID="pdHeader" runat="server" />
+<form id="frmMain" runat="server">
+<pd:Body ID="pdBody" runat="server" />
+<pd:DeleteUser ID="pdDeleteUser" runat="server" />
+</form>
+<pd:Trailer ID="pdTrailer" runat="server" />

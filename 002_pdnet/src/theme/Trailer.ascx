@@ -1,0 +1,3 @@
+<%@ Control Language="C#" AutoEventWireup="false" Inherits="pd.net.theme.theme_Trailer" %>
+</body>
+</html>
