@@ -51,5 +51,9 @@ fcgi=$!
 nginx -c "$run/nginx.conf" &
 web=$!
 trap 'kill $web $fcgi 2>/dev/null; wait' EXIT INT TERM
+until (exec 3<>/dev/tcp/127.0.0.1/$FCGI_PORT) 2>/dev/null; do
+	kill -0 $fcgi
+	sleep 1
+done
 echo "The panel is at http://127.0.0.1:$PORT/"
 wait

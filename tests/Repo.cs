@@ -18,7 +18,7 @@ static class Repo
 		return dir;
 	}
 
-	public static Process Start(string file, string arguments, string environment, string value)
+	public static Process Start(string file, string arguments, params string[] environment)
 	{
 		ProcessStartInfo info = new ProcessStartInfo(file, arguments)
 		{
@@ -27,7 +27,10 @@ static class Repo
 			RedirectStandardError = true,
 			WorkingDirectory = Root,
 		};
-		info.EnvironmentVariables[environment] = value;
+		for (int i = 0; i < environment.Length; i += 2)
+		{
+			info.EnvironmentVariables[environment[i]] = environment[i + 1];
+		}
 		return Process.Start(info);
 	}
 }
