@@ -16,12 +16,22 @@ namespace System.Management
 		{
 		}
 
-		// Every Win32_Service in the table.
+		// Every Win32_Service in the table. A wrapped service keeps its parameters in the registry,
+		// where the wrapper put them.
 		public ManagementObjectCollection Get()
 		{
 			ManagementObjectCollection list = new ManagementObjectCollection();
 			foreach (XElement service in ManagementObject.Load().Elements("service"))
 			{
+				if (service.Attribute("Params") != null)
+				{
+					RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\" + (string)service.Attribute("Name") + @"\Parameters");
+					if (key.GetValue("ServiceParams") == null)
+					{
+						key.SetValue("ServiceParams", (string)service.Attribute("Params"));
+					}
+					key.Close();
+				}
 				list.Add(new ManagementObject(service));
 			}
 			return list;
@@ -109,18 +119,7 @@ namespace System.Management
 
 		internal static XElement Load()
 		{
-			XElement table = XElement.Load(Environment.GetEnvironmentVariable("SERVICES_XML"));
-			// A wrapped service keeps its parameters in the registry, where the wrapper put them.
-			foreach (XElement service in table.Elements("service").Where(s => s.Attribute("Params") != null))
-			{
-				RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\Services\" + (string)service.Attribute("Name") + @"\Parameters");
-				if (key.GetValue("ServiceParams") == null)
-				{
-					key.SetValue("ServiceParams", (string)service.Attribute("Params"));
-				}
-				key.Close();
-			}
-			return table;
+			return XElement.Load(Environment.GetEnvironmentVariable("SERVICES_XML"));
 		}
 
 		private static XElement Find(XElement table, string name)
