@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Web.Security;
 using Xunit;
 
 // User administration over HTTP, from the admin's sign-in on.
@@ -42,6 +43,12 @@ public class AdminTests
 		admin.Post(fields.ToArray());
 	}
 
+	// Whether Users.config holds the plain SHA1 of the password.
+	private bool StoredAsSha1(string password)
+	{
+		return File.ReadAllText(Path.Combine(panel.Site, "Users.config")).Contains(FormsAuthentication.HashPasswordForStoringInConfigFile(password, "SHA1"));
+	}
+
 	private Browser SignIn(string user, string password)
 	{
 		Browser browser = new Browser(panel);
@@ -68,6 +75,7 @@ public class AdminTests
 		AddUser("carl", "pw1234", "pw1234", "Spooler", "Backup");
 		Assert.True(admin.At("Administrate/Default.aspx"));
 		Assert.Contains("<td>carl</td><td>User</td><td>Backup Spooler</td>", admin.Html);
+		Assert.False(StoredAsSha1("pw1234"));
 		Browser carl = SignIn("carl", "pw1234");
 		Assert.True(carl.At("Default.aspx"));
 		Assert.Equal(new[] { "Backup", "Spooler" }, Regex.Matches(carl.Html, "</td><td>(\\w+)</td><td><img").Cast<Match>().Select(m => m.Groups[1].Value));
@@ -117,6 +125,43 @@ public class AdminTests
 			"pdEditUser$cbUser", "on", "pdEditUser$rbServices", "chosen", "pdEditUser$lbServices", "W32Time", "pdEditUser$btnAdd", "Save");
 		Assert.True(SignIn("dora", "first1").At("Login.aspx"));
 		Assert.True(SignIn("dora", "new1").At("Default.aspx"));
+		Assert.False(StoredAsSha1("new1"));
+	}
+
+	[Fact]
+	public void EditOrDeleteWithNoUserPickedLeadsBackToTheList()
+	{
+		admin.Get("Administrate/EditUser.aspx");
+		Assert.True(admin.At("Administrate/Default.aspx"));
+		admin.Get("Administrate/DeleteUser.aspx");
+		Assert.True(admin.At("Administrate/Default.aspx"));
+	}
+
+	[Fact]
+	public void AUserStoredWithTheFormerSha1HashStillSignsIn()
+	{
+		string file = Path.Combine(panel.Site, "Users.config");
+		File.WriteAllText(file, File.ReadAllText(file).Replace("</NewDataSet>", "<User><UserEmail>ivy</UserEmail><UserPassword>"
+			+ FormsAuthentication.HashPasswordForStoringInConfigFile("old123", "SHA1") + "</UserPassword><Roles>User</Roles><Services>*</Services></User></NewDataSet>"));
+		Assert.True(SignIn("ivy", "old123").At("Default.aspx"));
+		Assert.True(SignIn("ivy", "old1234").At("Login.aspx"));
+	}
+
+	[Fact]
+	public void AddWritesTheUsersConfigOfTheAdministrateFolderWhenTheRootHasNone()
+	{
+		string root = Path.Combine(panel.Site, "Users.config"), other = Path.Combine(panel.Site, "Administrate", "Users.config");
+		File.Move(root, other);
+		try
+		{
+			AddUser("hal", "pw1234", "pw1234", "Spooler");
+			Assert.True(admin.At("Administrate/Default.aspx"));
+			Assert.Contains("<UserEmail>hal</UserEmail>", File.ReadAllText(other));
+		}
+		finally
+		{
+			File.Move(other, root);
+		}
 	}
 
 	[Fact]

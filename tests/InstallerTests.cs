@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Web.Security;
+using pd.net.classes;
 using Xunit;
 
 // Through the InstallUtil stand-in as start.sh runs it, on copies of the repo's two templates.
@@ -51,7 +53,10 @@ public class InstallerTests : IDisposable
 		Assert.Contains("value=\"enabled\"", web);
 		string users = Read("Users.config");
 		Assert.Contains("<UserEmail>admin</UserEmail>", users);
-		Assert.Contains("<UserPassword>" + FormsAuthentication.HashPasswordForStoringInConfigFile(" pass ", "SHA1") + "</UserPassword>", users);
+		string stored = Regex.Match(users, "<UserPassword>([^<]*)</UserPassword>").Groups[1].Value;
+		Assert.NotEqual(FormsAuthentication.HashPasswordForStoringInConfigFile(" pass ", "SHA1"), stored);
+		Assert.True(PasswordHash.Verify(" pass ", stored));
+		Assert.False(PasswordHash.Verify("pass", stored));
 	}
 
 	[Fact]

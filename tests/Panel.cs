@@ -15,12 +15,12 @@ public class Panel : IDisposable
 {
 	public readonly string Url;
 	public readonly string Site = Path.Combine(Repo.Root, ".run", "site");
-	private readonly string table = Path.GetTempFileName();
+	public readonly string Table = Path.GetTempFileName();
 	private readonly Process process;
 
 	public Panel()
 	{
-		File.WriteAllText(table, @"<services>
+		File.WriteAllText(Table, @"<services>
   <service Name='WebApp' DisplayName='FireDaemon Service:WebApp' Description='Wrapped web application' StartMode='Auto' State='Running' StartName='LocalSystem' ProcessId='1204' PathName='C:\FD\FireDaemon.exe' Params='-port 8000' />
   <service Name='Backup' DisplayName='FireDaemon Service:Backup' Description='d' StartMode='Manual' State='Stopped' StartName='LocalSystem' ProcessId='0' PathName='C:\FD\FireDaemon.exe' />
   <service Name='Spooler' DisplayName='Print Spooler' Description='d' StartMode='Auto' State='Running' StartName='LocalSystem' ProcessId='840' PathName='C:\Windows\spoolsv.exe' />
@@ -31,7 +31,7 @@ public class Panel : IDisposable
 		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
 		listener.Stop();
 		Url = "http://127.0.0.1:" + port + "/";
-		process = Repo.Start("bash", "start.sh /AUTHUSER=admin /AUTHPASS=secret /ADMINUSER=Administrator /ADMINPASS=x", "SERVICES_XML", table, "PORT", port.ToString());
+		process = Repo.Start("bash", "start.sh /AUTHUSER=admin /AUTHPASS=secret /ADMINUSER=Administrator /ADMINPASS=x", "SERVICES_XML", Table, "PORT", port.ToString());
 		string line;
 		while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("The panel is at"))
 		{
@@ -46,7 +46,7 @@ public class Panel : IDisposable
 	{
 		Process.Start("kill", process.Id.ToString()).WaitForExit();
 		process.WaitForExit();
-		File.Delete(table);
+		File.Delete(Table);
 	}
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -7,10 +8,12 @@ using Xunit;
 [Collection("panel")]
 public class PanelTests
 {
+	private readonly Panel panel;
 	private readonly Browser browser;
 
 	public PanelTests(Panel panel)
 	{
+		this.panel = panel;
 		browser = new Browser(panel);
 	}
 
@@ -127,6 +130,30 @@ public class PanelTests
 		Assert.True(browser.At("ViewService.aspx"));
 		Assert.Contains("Print Spooler", browser.Html);
 		Assert.DoesNotContain("tbxServiceParams", browser.Html);
+	}
+
+	[Fact]
+	public void AServiceThatIsNotInTheTableLeadsBackToTheList()
+	{
+		browser.SignIn("admin", "secret");
+		browser.Get("ViewService.aspx?ServiceName=NoSuchService");
+		Assert.True(browser.At("Default.aspx"));
+
+		browser.Get("ViewService.aspx?ServiceName=W32Time");
+		string services = File.ReadAllText(panel.Table);
+		try
+		{
+			File.WriteAllText(panel.Table, Regex.Replace(services, "<service Name=.W32Time.[^>]*/>", ""));
+			browser.PostBack("pdViewService$lbReloadCache", "");
+			browser.Get("ViewService.aspx");
+			Assert.True(browser.At("Default.aspx"));
+		}
+		finally
+		{
+			File.WriteAllText(panel.Table, services);
+			browser.Get("ViewService.aspx?ServiceName=Spooler");
+			browser.PostBack("pdViewService$lbReloadCache", "");
+		}
 	}
 
 	[Fact]

@@ -120,9 +120,9 @@ namespace InstallerLibrary
             // /\ do NOT format anything on the above lines!!!
 
 			strWriter = new StreamWriter(WEB_DIR + "\\Users.config");
-			// In users.config, {0} becomes the trimmed login user and {1} the SHA1 hash of the
+			// In users.config, {0} becomes the trimmed login user and {1} the salted hash of the
 			// login password, which is hashed as given and not trimmed.
-			strWriter.Write(String.Format(usertxt, Context.Parameters["AUTHUSER"].ToString().Trim() , FormsAuthentication.HashPasswordForStoringInConfigFile(Context.Parameters["AUTHPASS"], "SHA1") ));
+			strWriter.Write(String.Format(usertxt, Context.Parameters["AUTHUSER"].ToString().Trim() , pd.net.classes.PasswordHash.Hash(Context.Parameters["AUTHPASS"]) ));
 			strWriter.Flush();
 			strWriter.Close();
 

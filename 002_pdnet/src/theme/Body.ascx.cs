@@ -100,7 +100,7 @@ namespace pd.net.theme
       }
       else
       {
-        clsSvcstat = (clsServiceStats)Context.Cache["ServiceStats"];
+        clsSvcstat = (clsServiceStats)Context.Cache["ServiceStats"] ?? clsSvc.RetrieveServiceStats();
       }
 
       // Running and stopped counts are shown only to the Admin role; other users still get the

@@ -17,10 +17,9 @@ namespace pd.net.theme {
         protected void btnLogin_Click(object sender, System.EventArgs e) {
             DataSet				ds			= new DataSet();
             ds.ReadXml(Server.MapPath("~/Users.config"));
-            string				strHash		= FormsAuthentication.HashPasswordForStoringInConfigFile(txtPassword.Text, "SHA1");
 
             foreach(DataRow dr in ds.Tables[0].Rows) {
-                if(txtUserEmail.Text != "" && txtPassword.Text != "" && dr["UserEmail"].ToString() == txtUserEmail.Text && dr["UserPassword"].ToString() == strHash) {
+                if(txtUserEmail.Text != "" && txtPassword.Text != "" && dr["UserEmail"].ToString() == txtUserEmail.Text && pd.net.classes.PasswordHash.Verify(txtPassword.Text, dr["UserPassword"].ToString())) {
                     // The roles travel in the ticket; Global.asax hands them to the request's user.
                     FormsAuthenticationTicket	ticket	= new FormsAuthenticationTicket(1, txtUserEmail.Text, DateTime.Now, DateTime.Now.AddMinutes(30), false, dr["Roles"].ToString());
                     Response.Cookies.Add(new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket)));

@@ -40,7 +40,7 @@ namespace pd.net.theme {
                 // the entry's life.
                 System.Web.HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(System.Convert.ToDouble(2)), System.TimeSpan.Zero);
             } else {
-                clsSvcstat		= (clsServiceStats)System.Web.HttpContext.Current.Cache["ServiceStats"];
+                clsSvcstat		= (clsServiceStats)System.Web.HttpContext.Current.Cache["ServiceStats"] ?? clsSvc.RetrieveServiceStats();
             }
 
             // The grid is rebound on every load, postbacks included, so it always reflects the

@@ -53,7 +53,7 @@ namespace pd.net.theme
 			}
 			else
 			{
-				clsSvcstat = (clsServiceStats) HttpContext.Current.Cache["ServiceStats"];
+				clsSvcstat = (clsServiceStats) HttpContext.Current.Cache["ServiceStats"] ?? clsSvc.RetrieveServiceStats();
 			}
 
 			string strServiceName = "";
@@ -73,11 +73,17 @@ namespace pd.net.theme
 			{
 				// yep, get it from query string and set Session variables so app operates as expected
 				strServiceName = Request.QueryString["ServiceName"];
-				Session.Add("__ServiceName", strServiceName);
 
 				DataView dv;
 				dv = new DataView(clsSvcstat.Services);
 				dv.RowFilter = ( "ServiceName = '" + strServiceName.Replace("'", "''") + "'" );
+				// no such service: back to the list, keeping the service picked before
+				if (dv.Count == 0)
+				{
+					Response.Redirect("Default.aspx", true);
+					return;
+				}
+				Session.Add("__ServiceName", strServiceName);
 				DataRowView drv = (DataRowView) dv[0];
 
 				Session.Add("__ServiceFriendlyName", drv["DisplayName"].ToString());
@@ -112,6 +118,12 @@ namespace pd.net.theme
 			DataView dvService;
 			dvService = new DataView(clsSvcstat.Services);
 			dvService.RowFilter = ("ServiceName = '" + strServiceName.Replace("'", "''") + "'");
+			// the service is gone since it was picked
+			if (dvService.Count == 0)
+			{
+				Response.Redirect("Default.aspx", true);
+				return;
+			}
 			DataRowView drService = (DataRowView) dvService[0];
 			
 			txtDescription.Text		= drService["Description"].ToString();			
@@ -159,7 +171,8 @@ namespace pd.net.theme
 					{
 						Microsoft.Win32.RegistryKey oKey = Registry.LocalMachine;
 						object objValue;
-						objValue = oKey.OpenSubKey( "SYSTEM" ).OpenSubKey( "CurrentControlSet" ).OpenSubKey( "Services" ).OpenSubKey( txtServiceName.Text ).OpenSubKey( "Parameters" ).GetValue( "ServiceParams" );			
+						using (RegistryKey oParams = oKey.OpenSubKey( @"SYSTEM\CurrentControlSet\Services\" + txtServiceName.Text + @"\Parameters" ))
+							objValue = oParams.GetValue( "ServiceParams" );
 
 						if (objValue != null)
 							tbxServiceParams.Text = objValue.ToString();
@@ -227,7 +240,8 @@ namespace pd.net.theme
 			try
 			{
 				Microsoft.Win32.RegistryKey oKey = Registry.LocalMachine;
-				oKey.OpenSubKey( "SYSTEM" ).OpenSubKey( "CurrentControlSet" ).OpenSubKey( "Services" ).OpenSubKey( txtServiceName.Text ).OpenSubKey( "Parameters", true ).SetValue( "ServiceParams", tbxServiceParams.Text, RegistryValueKind.String );
+				using (RegistryKey oParams = oKey.OpenSubKey( @"SYSTEM\CurrentControlSet\Services\" + txtServiceName.Text + @"\Parameters", true ))
+					oParams.SetValue( "ServiceParams", tbxServiceParams.Text, RegistryValueKind.String );
 				lbUpdateResult.Text = "Parameters updated";
 			}
 			catch (Exception)

@@ -120,8 +120,8 @@ namespace pd.net.Administrate.theme
 				DataSet ds = new DataSet();
 			
             string strFileName = Server.MapPath("~/Users.config"); // default file save location for binaries folder 
-            if (!File.Exists(strFileName) && File.Exists(Server.MapPath("~/Users.config")))
-                strFileName = Server.MapPath("~/Users.config"); // 2nd file save location for source code folder
+            if (!File.Exists(strFileName) && File.Exists(Server.MapPath("Users.config")))
+                strFileName = Server.MapPath("Users.config"); // 2nd file save location for source code folder
 
             FileStream fs = new FileStream(strFileName, FileMode.Open, FileAccess.Read);
 				StreamReader sReader = new StreamReader(fs);
@@ -168,7 +168,7 @@ namespace pd.net.Administrate.theme
 
                 #region password field hashing
 
-                string _cPassword = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(txtPassword.Text, "SHA1");
+                string _cPassword = PasswordHash.Hash(txtPassword.Text);
 
                 #endregion
 

@@ -44,9 +44,9 @@ namespace pd.net.Administrate.theme
 		private void Page_Load(object sender, System.EventArgs e)
 		{
 
-			// See if this request is coming after a Save post back
+			// See if this request is coming after a Save post back, or no user was picked in the list
 			// If so, send the user back to the home page
-			if (Request.QueryString["done"] != null)
+			if (Request.QueryString["done"] != null || Session["__AdminUser"] == null)
 			{
 				Response.Redirect("Default.aspx", true); 
 				return;
@@ -284,7 +284,7 @@ namespace pd.net.Administrate.theme
                 #region password field hashing
 
                 if (txtPassword.Text.Length > 3)
-                    _cPassword = System.Web.Security.FormsAuthentication.HashPasswordForStoringInConfigFile(txtPassword.Text, "SHA1");
+                    _cPassword = PasswordHash.Hash(txtPassword.Text);
 
                 #endregion
 
