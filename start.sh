@@ -13,9 +13,9 @@ log=$(mktemp)
 dotnet build "$here/pdnet.sln" -nologo >"$log" 2>&1 || { cat "$log"; exit 1; }
 rm -rf "$run"
 mkdir -p "$run/nginx"
-cp -r "$here/002_pdnet/src" "$site"
+cp -r "$here/pdnet/src" "$site"
 cp -r "$here/stubs/TSWeb" "$site/TSWeb"
-cp "$here/001_InstallerLibrary/bin/Debug/net48/"*.dll "$site/"
+cp "$here/InstallerLibrary/bin/Debug/net48/"*.dll "$site/"
 if [ -z "${SERVICES_XML:-}" ]; then
 	cp "$here/stubs/services.xml" "$run/services.xml"
 	SERVICES_XML=$run/services.xml

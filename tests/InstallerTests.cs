@@ -16,7 +16,7 @@ public class InstallerTests : IDisposable
 		Directory.CreateDirectory(site);
 		foreach (string file in new[] { "web.config", "Users.config" })
 		{
-			File.Copy(Path.Combine(Repo.Root, "002_pdnet", "src", file), Path.Combine(site, file));
+			File.Copy(Path.Combine(Repo.Root, "pdnet", "src", file), Path.Combine(site, file));
 		}
 		foreach (string file in new[] { "InstallerLibrary.dll", "Stubs.ConfigurationInstall.dll" })
 		{
@@ -64,7 +64,7 @@ public class InstallerTests : IDisposable
 	{
 		Assert.Equal(0, Install("/AUTHUSER=a /AUTHPASS=b /ADMINUSER=c /ADMINPASS=d /FILTERING=yes"));
 		Assert.Contains("value=\"disabled\"", Read("web.config"));
-		File.Copy(Path.Combine(Repo.Root, "002_pdnet", "src", "web.config"), Path.Combine(site, "web.config"), true);
+		File.Copy(Path.Combine(Repo.Root, "pdnet", "src", "web.config"), Path.Combine(site, "web.config"), true);
 		Assert.Equal(0, Install("/AUTHUSER=a /AUTHPASS=b /ADMINUSER=c /ADMINPASS=d"));
 		Assert.Contains("value=\"disabled\"", Read("web.config"));
 	}
