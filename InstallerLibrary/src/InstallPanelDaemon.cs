@@ -3,7 +3,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.IO;
-using System.Web.Security;
 
 namespace InstallerLibrary
 {
@@ -85,9 +84,7 @@ namespace InstallerLibrary
 			}
 
 			//Get the directory of the executable file.
-			string assemblyPath = Path.GetDirectoryName(Context.Parameters["assemblypath"]);
-
-			string WEB_DIR = assemblyPath;
+			string WEB_DIR = Path.GetDirectoryName(Context.Parameters["assemblypath"]);
 
 			// Both files are checked before either is rewritten, so a missing users.config stops
 			// the step before web.config changes.
