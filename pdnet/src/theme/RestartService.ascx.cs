@@ -57,7 +57,7 @@ namespace pd.net.theme {
                     // The cache is refilled at once so the list shows the new state without
                     // waiting for the two-minute expiry.
                     HttpContext.Current.Cache.Remove("ServiceStats");
-                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(System.Convert.ToDouble(2)), System.TimeSpan.Zero);
+                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(2), System.TimeSpan.Zero);
                     ListSelection		lsTmp			= (ListSelection)Session["__SelectedService"];
                     Session.Remove("__SelectedService");
 

@@ -38,7 +38,7 @@ namespace pd.net.theme {
                 clsSvcstat		= clsSvc.RetrieveServiceStats();
                 // Absolute expiry two minutes from now with no sliding window; reads do not extend
                 // the entry's life.
-                System.Web.HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(System.Convert.ToDouble(2)), System.TimeSpan.Zero);
+                System.Web.HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(2), System.TimeSpan.Zero);
             } else {
                 clsSvcstat		= (clsServiceStats)System.Web.HttpContext.Current.Cache["ServiceStats"] ?? clsSvc.RetrieveServiceStats();
             }

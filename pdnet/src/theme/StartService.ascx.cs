@@ -53,7 +53,7 @@ namespace pd.net.theme {
                     // Fresh stats replace the cached copy so the list shows the running state at
                     // once.
                     HttpContext.Current.Cache.Remove("ServiceStats");
-                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(System.Convert.ToDouble(2)), System.TimeSpan.Zero);
+                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(2), System.TimeSpan.Zero);
                     ListSelection		lsTmp			= (ListSelection)Session["__SelectedService"];
                     // After a start the stored selection is marked as running. A missing selection
                     // throws here.

@@ -54,7 +54,7 @@ namespace pd.net.theme {
                     // Fresh stats replace the cached copy so the list shows the stopped state at
                     // once.
                     HttpContext.Current.Cache.Remove("ServiceStats");
-                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(System.Convert.ToDouble(2)), System.TimeSpan.Zero);
+                    HttpContext.Current.Cache.Insert("ServiceStats", clsSvcstat, null, System.DateTime.Now.AddMinutes(2), System.TimeSpan.Zero);
                     ListSelection		lsTmp			= (ListSelection)Session["__SelectedService"];
                     Session.Remove("__SelectedService");
 
