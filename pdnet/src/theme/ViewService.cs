@@ -84,7 +84,7 @@ namespace pd.net.theme
 					return;
 				}
 				Session.Add("__ServiceName", strServiceName);
-				DataRowView drv = (DataRowView) dv[0];
+				DataRowView drv = dv[0];
 
 				Session.Add("__ServiceFriendlyName", drv["DisplayName"].ToString());
 
@@ -124,7 +124,7 @@ namespace pd.net.theme
 				Response.Redirect("Default.aspx", true);
 				return;
 			}
-			DataRowView drService = (DataRowView) dvService[0];
+			DataRowView drService = dvService[0];
 			
 			txtDescription.Text		= drService["Description"].ToString();			
 			txtDisplayName.Text		= drService["DisplayName"].ToString();
@@ -169,9 +169,8 @@ namespace pd.net.theme
 					
 					try
 					{
-						Microsoft.Win32.RegistryKey oKey = Registry.LocalMachine;
 						object objValue;
-						using (RegistryKey oParams = oKey.OpenSubKey( @"SYSTEM\CurrentControlSet\Services\" + txtServiceName.Text + @"\Parameters" ))
+						using (RegistryKey oParams = Registry.LocalMachine.OpenSubKey( @"SYSTEM\CurrentControlSet\Services\" + txtServiceName.Text + @"\Parameters" ))
 							objValue = oParams.GetValue( "ServiceParams" );
 
 						if (objValue != null)
@@ -239,8 +238,7 @@ namespace pd.net.theme
 		{	
 			try
 			{
-				Microsoft.Win32.RegistryKey oKey = Registry.LocalMachine;
-				using (RegistryKey oParams = oKey.OpenSubKey( @"SYSTEM\CurrentControlSet\Services\" + txtServiceName.Text + @"\Parameters", true ))
+				using (RegistryKey oParams = Registry.LocalMachine.OpenSubKey( @"SYSTEM\CurrentControlSet\Services\" + txtServiceName.Text + @"\Parameters", true ))
 					oParams.SetValue( "ServiceParams", tbxServiceParams.Text, RegistryValueKind.String );
 				lbUpdateResult.Text = "Parameters updated";
 			}
