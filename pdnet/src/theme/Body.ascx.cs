@@ -218,8 +218,6 @@ namespace pd.net.theme
     {
       if (Session["__SelectedService"] != null)
       {
-        // It's okay to access this variable
-        ListSelection oSvc = (ListSelection)Session["__SelectedService"];
         Services oService = new Services();
         // Live status is checked instead of the session copy so the redirect matches the service's
         // current state. Session["__ServiceName"] must be set whenever __SelectedService is, or
@@ -238,8 +236,6 @@ namespace pd.net.theme
     {
       if (Session["__SelectedService"] != null)
       {
-        // It's okay to access this variable
-        ListSelection oSvc = (ListSelection)Session["__SelectedService"];
         Services oService = new Services();
         // A stopped service cannot be restarted, so that case goes to its view page instead.
         if (oService.ServiceStatus(Session["__ServiceName"].ToString()))
@@ -281,9 +277,8 @@ namespace pd.net.theme
     }
 
     /// <summary>
-    /// clsSvcstat here is the field's fresh instance, not the cached snapshot, because Page_Load
-    /// runs before click handlers and assigns it from cache; the row filter already restricts to
-    /// stopped FireDaemon services.
+    /// clsSvcstat here is the cached snapshot, because Page_Load runs before click handlers and
+    /// assigns it from cache; the row filter already restricts to stopped FireDaemon services.
     /// </summary>
     protected void ibtnSvcStartAll_Click(object sender, ImageClickEventArgs e)
     {
