@@ -134,13 +134,12 @@ namespace pd.net.Administrate.theme
                             }
                             else
                             {
-                                string psInp = strServices;
                                 char[] delimiter = new char[1];
                                 delimiter[0] = ' ';
-                                string[] Array = psInp.Split(delimiter);
+                                string[] aServices = strServices.Split(delimiter);
                                 foreach (ListItem item in lbServices.Items)
                                 {
-                                    if (IsInArray(item.Value, Array))
+                                    if (IsInArray(item.Value, aServices))
                                         item.Selected = true;
                                 }
                             }

@@ -91,8 +91,7 @@ namespace pd.net.theme.Administrate
 			ds.ReadXml(sReader);
 			fs.Close();
 
-			DataTable dtSvc = ds.Tables[0];
-			DataView dv = new DataView(dtSvc);
+			DataView dv = new DataView(ds.Tables[0]);
 			dv.Sort = Session["__AdminSortExpression"].ToString() + " " + Session["__AdminSortDirection"].ToString();
 			
 			gvSvcList.DataSource = dv;
